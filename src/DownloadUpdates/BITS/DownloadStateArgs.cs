@@ -1,0 +1,9 @@
+using System;
+
+namespace TorroTro.DownloadUpdates.BITS
+{
+    internal sealed class DownloadStateArgs : EventArgs
+    {
+        public DownloadState State { get; set; }
+    }
+}

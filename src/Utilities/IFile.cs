@@ -1,0 +1,14 @@
+/*
+ * Contract for opening, reading and checking files on disk.
+ */
+using System.IO;
+
+namespace TorroTro.Utilities
+{
+    internal interface IFile
+    {
+        Stream OpenRead(string fileName);
+        string ReadAllText(string fileName);
+        bool Exists(string path);
+    }
+}
