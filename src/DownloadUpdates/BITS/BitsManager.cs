@@ -58,6 +58,7 @@ namespace TorroTro.DownloadUpdates.BITS
                 // Create the download job, which will be activated later
                 DownloadManager.CreateJob(settings.DownloadName, BG_JOB_TYPE.BG_JOB_TYPE_DOWNLOAD, out _, out job);
                 job?.AddFile(settings.Response.DownloadLink.AbsoluteUri, settings.DownloadFileName);
+                job?.SetDescription(settings.Response.NextVersion.ToString());
 
                 if (StartJobUsingDownloadPreferences(job, job as IBackgroundCopyJob5, settings.Options))
                 {

@@ -1,0 +1,3 @@
+#!/bin/sh
+# Stand-in installer of the stand-in update service: prints the arguments it was started with.
+echo "Demo 1.1.0 installer started with: $*"
