@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using TorroTro;
+using Xunit;
+
+namespace TorroTroTest
+{
+    public class DownloadTest : IDisposable
+    {
+        private readonly TestFolder _folder = new TestFolder();
+        private readonly Updater _updater = new Updater();
+
+        internal static UpdateResponse Response(string product, string version, string source, string hash)
+        {
+            return new UpdateResponse
+            {
+                Product = product,
+                NextVersion = new Version(version),
+                DownloadLink = new Uri(source),
+                FileHashCode = hash
+            };
+        }
+
+        [Fact]
+        public async Task DownloadCompletesWithProgressIntoInstallerNamedAfterProductAndMajorVersion()
+        {
+            byte[] content = TestFolder.RandomBytes(100000);
+            string source = _folder.Write("source.msi", content);
+            string downloads = _folder.Folder("downloads");
+            var reports = new List<int>();
+            var reported = new ManualResetEventSlim();
+            var progress = new Progress<int>(percent =>
+            {
+                lock (reports)
+                {
+                    reports.Add(percent);
+                }
+
+                reported.Set();
+            });
+            var watcher = new DownloadWatcher(_updater);
+
+            Assert.True(await _updater.StartDownloadAsync(new DownloadOptions(downloads), Response("Viewer", "3.2.1", source, TestFolder.Sha1(content)), progress));
+
+            DownloadResult result = watcher.Completed();
+            Assert.Equal(Path.Combine(downloads, "Viewer3Update.msi"), result.InstallerPath);
+            Assert.Equal(content, File.ReadAllBytes(result.InstallerPath));
+            Assert.True(reported.Wait(TimeSpan.FromSeconds(10)));
+            lock (reports)
+            {
+                Assert.All(reports, percent => Assert.InRange(percent, 0, 100));
+            }
+        }
+
+        [Fact]
+        public async Task DownloadWithWrongHashEndsInInvalidHashcodeError()
+        {
+            string source = _folder.Write("source.msi", TestFolder.RandomBytes(1000));
+            var watcher = new DownloadWatcher(_updater);
+
+            await _updater.StartDownloadAsync(new DownloadOptions(_folder.Path), Response("Hasher", "1.0.0", source, TestFolder.Sha1(new byte[1])));
+
+            Assert.Equal(DownloadErrorCodes.InvalidHashcodeError, watcher.Error());
+        }
+
+        [Fact]
+        public async Task DownloadIntoMissingFolderEndsInLocalFileError()
+        {
+            byte[] content = TestFolder.RandomBytes(1000);
+            string source = _folder.Write("source.msi", content);
+            var watcher = new DownloadWatcher(_updater);
+
+            await _updater.StartDownloadAsync(new DownloadOptions(Path.Combine(_folder.Path, "missing")), Response("Lost", "1.0.0", source, TestFolder.Sha1(content)));
+
+            Assert.Equal(DownloadErrorCodes.DownloadLocalFileError, watcher.Error());
+        }
+
+        [Fact]
+        public async Task InstallerAlreadyDownloadedCompletesAtOnce()
+        {
+            byte[] content = TestFolder.RandomBytes(1000);
+            string source = _folder.Write("source.msi", content);
+            string installer = _folder.Write("Keeper2Update.msi", content);
+            var watcher = new DownloadWatcher(_updater);
+
+            Assert.False(await _updater.StartDownloadAsync(new DownloadOptions(_folder.Path), Response("Keeper", "2.0.0", source, TestFolder.Sha1(content))));
+
+            Assert.True(watcher.EndsWithin(TimeSpan.Zero));
+            Assert.Equal(installer, watcher.Completed().InstallerPath);
+        }
+
+        public void Dispose()
+        {
+            _folder.Dispose();
+        }
+    }
+}
