@@ -283,7 +283,7 @@ namespace BITSReference5_0
             var uri = new Uri(_remoteUrl);
             if (uri.IsFile)
             {
-                var file = new FileStream(uri.LocalPath, FileMode.Open, FileAccess.Read);
+                var file = new FileStream(uri.LocalPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 SetTotal(file.CanSeek ? file.Length : -1);
                 return file;
             }

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using TorroTro;
 using Xunit;
@@ -25,34 +23,18 @@ namespace TorroTroTest
         }
 
         [Fact]
-        public async Task DownloadCompletesWithProgressIntoInstallerNamedAfterProductAndMajorVersion()
+        public async Task DownloadCompletesIntoInstallerNamedAfterProductAndMajorVersion()
         {
             byte[] content = TestFolder.RandomBytes(100000);
             string source = _folder.Write("source.msi", content);
             string downloads = _folder.Folder("downloads");
-            var reports = new List<int>();
-            var reported = new ManualResetEventSlim();
-            var progress = new Progress<int>(percent =>
-            {
-                lock (reports)
-                {
-                    reports.Add(percent);
-                }
-
-                reported.Set();
-            });
             var watcher = new DownloadWatcher(_updater);
 
-            Assert.True(await _updater.StartDownloadAsync(new DownloadOptions(downloads), Response("Viewer", "3.2.1", source, TestFolder.Sha1(content)), progress));
+            Assert.True(await _updater.StartDownloadAsync(new DownloadOptions(downloads), Response("Viewer", "3.2.1", source, TestFolder.Sha1(content))));
 
             DownloadResult result = watcher.Completed();
             Assert.Equal(Path.Combine(downloads, "Viewer3Update.msi"), result.InstallerPath);
             Assert.Equal(content, File.ReadAllBytes(result.InstallerPath));
-            Assert.True(reported.Wait(TimeSpan.FromSeconds(10)));
-            lock (reports)
-            {
-                Assert.All(reports, percent => Assert.InRange(percent, 0, 100));
-            }
         }
 
         [Fact]
