@@ -58,8 +58,8 @@ namespace TorroTroTest
             var watcher = new DownloadWatcher(updater);
             var reported = new TaskCompletionSource<int>();
             FileStream writer = await StartAsync(updater, "Pauser", progress: new Progress<int>(percent => reported.TrySetResult(percent)));
-            Assert.True(reported.Task.Wait(TimeSpan.FromSeconds(10)));
-            Assert.InRange(reported.Task.Result, 0, 100);
+            Assert.Same(reported.Task, await Task.WhenAny(reported.Task, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.InRange(await reported.Task, 0, 100);
 
             updater.PauseDownloadingUpdate();
             Assert.Equal(BG_JOB_STATE.BG_JOB_STATE_SUSPENDED, State(((BitsManager)((BitsDownloadWrapper)updater.DownloadWrapper).Manager).DownloadJob));
