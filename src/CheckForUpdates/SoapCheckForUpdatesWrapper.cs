@@ -23,9 +23,11 @@ namespace TorroTro.CheckForUpdates
                 throw new CheckForUpdatesException("Expected web URI. Tried to use file URI: " + serverUri.AbsoluteUri);
             }
 
-            HttpResponseMessage response = await GetHttpRequestUpdateResponseMessage(productInfo, cancellationToken, serverUri);
-            SoapResponseParser parser = new SoapResponseParser();
-            return await parser.ParseUpdateResponseMessage(response, productInfo?.Product, productInfo?.CurrentVersion);
+            using (HttpResponseMessage response = await GetHttpRequestUpdateResponseMessage(productInfo, cancellationToken, serverUri))
+            {
+                SoapResponseParser parser = new SoapResponseParser();
+                return await parser.ParseUpdateResponseMessage(response, productInfo?.Product, productInfo?.CurrentVersion);
+            }
         }
 
         internal XElement BuildSoapEnvelope(ProductInfo productInfo)
@@ -82,6 +84,7 @@ namespace TorroTro.CheckForUpdates
             HttpResponseMessage response = await HttpClient.SendAsync(request, cancellationToken);
             if (!response.IsSuccessStatusCode)
             {
+                response.Dispose();
                 throw new CheckForUpdatesException($"HTTP request failed with status code: {response.StatusCode}");
             }
 

@@ -46,7 +46,7 @@ namespace TorroTro.DownloadUpdates
             {
                 return false;
             }
-            if (response.DownloadLink.Scheme == Uri.UriSchemeFile && !File.Exists(response.DownloadLink.AbsolutePath))
+            if (response.DownloadLink.Scheme == Uri.UriSchemeFile && !File.Exists(response.DownloadLink.LocalPath))
             {
                 return false;
             }

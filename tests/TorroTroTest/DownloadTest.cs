@@ -22,11 +22,14 @@ namespace TorroTroTest
             };
         }
 
-        [Fact]
-        public async Task DownloadCompletesIntoInstallerNamedAfterProductAndMajorVersion()
+        [Theory]
+        [InlineData("releases")]
+        [InlineData("new releases")]
+        public async Task DownloadCompletesIntoInstallerNamedAfterProductAndMajorVersion(string sourceFolder)
         {
             byte[] content = TestFolder.RandomBytes(100000);
-            string source = _folder.Write("source.msi", content);
+            _folder.Folder(sourceFolder);
+            string source = _folder.Write(Path.Combine(sourceFolder, "source.msi"), content);
             string downloads = _folder.Folder("downloads");
             var watcher = new DownloadWatcher(_updater);
 

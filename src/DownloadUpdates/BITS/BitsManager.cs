@@ -266,8 +266,7 @@ namespace TorroTro.DownloadUpdates.BITS
                     BG_JOB_STATE state = GetJobState(DownloadJob);
 
                     if (progress == null ||
-                        _tokenSource == null ||
-                        _tokenSource.IsCancellationRequested ||
+                        _tokenSource?.IsCancellationRequested != false ||
                         state == BG_JOB_STATE.BG_JOB_STATE_TRANSFERRED ||
                         state == BG_JOB_STATE.BG_JOB_STATE_CANCELLED ||
                         state == BG_JOB_STATE.BG_JOB_STATE_ACKNOWLEDGED ||
