@@ -237,7 +237,7 @@ namespace TorroTro
                 settings.DownloadName = downloadName;
                 settings.DownloadFileName = _downloadFileName;
 
-                return DownloadWrapper.DownloadFile(settings, downloadProgress);;
+                return DownloadWrapper.DownloadFile(settings, downloadProgress);
             });
         }
 
